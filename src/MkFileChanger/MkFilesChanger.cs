@@ -107,7 +107,7 @@ namespace MkFileChanger
                 // keeps the default selection.
                 if (curNr < dataTable.Rows.Count)
                 {
-                    this.dgrvFilessList.Rows[curNr].Cells[0].Selected = true;
+                    this.dgrvFilessList.CurrentCell = this.dgrvFilessList.Rows[curNr].Cells[0];
                     if (curNr > 0)
                         this.dgrvFilessList.VerticalScrollbarOffset = scrollOffset;
                 }

@@ -63,6 +63,31 @@ namespace MkFileChanger.Tests
         }
 
         [Fact]
+        public void UpdateSizes_KeepsTheCurrentRowAndScrollPosition()
+        {
+            GameExe exe = new GameExe();
+            exe.AddTable(ProgramConstants.OFFSET_AUDIO, MkFileType.Audio, Enumerable.Range(0, 40).Select(x => x + ".DAT").ToArray());
+            using (Window window = new Window(exe.Save()))
+            {
+                window.Show();
+                Application.DoEvents();
+                DataGridView grid = window.Get<DataGridView>("dgrvFilessList");
+                grid.CurrentCell = grid.Rows[30].Cells[1];
+                Application.DoEvents();
+                int firstShownRow = grid.HitTest(5, grid.ColumnHeadersHeight + 5).RowIndex;
+                Assert.True(firstShownRow > 0);
+
+                for (int i = 0; i < 2; i++)
+                {
+                    window.Get<Button>("btnUpdateSizes").PerformClick();
+                    Application.DoEvents();
+                    Assert.Equal(30, grid.CurrentCell.RowIndex);
+                    Assert.Equal(firstShownRow, grid.HitTest(5, grid.ColumnHeadersHeight + 5).RowIndex);
+                }
+            }
+        }
+
+        [Fact]
         public void ReadData_UsesTheTypedOffsets()
         {
             GameExe exe = CreateGame();
