@@ -37,9 +37,6 @@ namespace MkFileChanger
                 {
                     if (!ParseDataOffset(args[0], out dataOffset))
                         return;
-                    // With two arguments the update runs here. The check below then runs it a
-                    // second time when dataOffset is nonzero.
-                    UpdateFilesList(segmentOffset, dataOffset, filename);
                 }
                 else if (args.Length == 3)
                 {
