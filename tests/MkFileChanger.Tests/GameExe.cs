@@ -14,6 +14,21 @@ namespace MkFileChanger.Tests
         public readonly string Folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         private uint nextNameAddress = 0x10;
 
+        /// <summary>
+        /// Saves an executable with an audio table (A.DAT, B.DAT) and a graphics table (G.IMG),
+        /// with A.DAT of 500 bytes and G.IMG of 700 bytes beside it.
+        /// </summary>
+        public static GameExe CreateWithTables()
+        {
+            GameExe exe = new GameExe();
+            exe.AddTable(ProgramConstants.OFFSET_AUDIO, MkFileType.Audio, "A.DAT", "B.DAT");
+            exe.AddTable(ProgramConstants.OFFSET_GRAPH, MkFileType.Graphics, "G.IMG");
+            exe.Save();
+            exe.WriteFileBeside("A.DAT", 500);
+            exe.WriteFileBeside("G.IMG", 700);
+            return exe;
+        }
+
         public string FileName
         {
             get { return Path.Combine(this.Folder, "GAME.EXE"); }

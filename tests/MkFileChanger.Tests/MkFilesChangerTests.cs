@@ -35,20 +35,10 @@ namespace MkFileChanger.Tests
             }
         }
 
-        private static GameExe CreateGame()
-        {
-            GameExe exe = new GameExe();
-            exe.AddTable(ProgramConstants.OFFSET_AUDIO, MkFileType.Audio, "A.DAT", "B.DAT");
-            exe.AddTable(ProgramConstants.OFFSET_GRAPH, MkFileType.Graphics, "G.IMG");
-            exe.Save();
-            exe.WriteFileBeside("A.DAT", 500);
-            return exe;
-        }
-
         [Fact]
         public void OpenedOnFile_ListsRows_AndUpdateShowsNewSizes()
         {
-            GameExe exe = CreateGame();
+            GameExe exe = GameExe.CreateWithTables();
             using (Window window = new Window(exe.FileName))
             {
                 window.Show();
@@ -90,7 +80,7 @@ namespace MkFileChanger.Tests
         [Fact]
         public void ReadData_UsesTheTypedOffsets()
         {
-            GameExe exe = CreateGame();
+            GameExe exe = GameExe.CreateWithTables();
             using (Window window = new Window(exe.FileName))
             {
                 window.Show();
@@ -107,7 +97,7 @@ namespace MkFileChanger.Tests
         [Fact]
         public void DroppedExecutable_IsRead()
         {
-            GameExe exe = CreateGame();
+            GameExe exe = GameExe.CreateWithTables();
             using (Window window = new Window(null))
             {
                 window.Show();
