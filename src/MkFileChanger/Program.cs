@@ -76,12 +76,11 @@ namespace MkFileChanger
         {
             bool match_hex;
             bool match_dec = false;
-            // These patterns are not anchored, so any string containing a digit matches. Convert
-            // then throws on text it cannot parse. The hex case relies on Convert accepting the 0x
-            // prefix.
-            if (match_hex = Regex.IsMatch(val, @"0x[0-9A-Fa-f]+"))
+            // The patterns must match the whole text, so anything else is rejected. The hex case
+            // relies on Convert accepting the 0x prefix.
+            if (match_hex = Regex.IsMatch(val, @"^0x[0-9A-Fa-f]+$"))
                 offset = Convert.ToUInt32(val, 16);
-            else if (match_dec = Regex.IsMatch(val, @"[0-9]+"))
+            else if (match_dec = Regex.IsMatch(val, @"^[0-9]+$"))
                 offset = Convert.ToUInt32(val, 10);
             else
                 offset = 0;

@@ -28,12 +28,14 @@ namespace MkFileChanger.Tests
             Assert.Equal(exe.Data, File.ReadAllBytes(exe.FileName));
         }
 
-        [Fact]
-        public void Main_ZeroDataOffset_ChangesNothing()
+        [Theory]
+        [InlineData("0")]
+        [InlineData("AB888")]   // hex without its 0x prefix is no number
+        public void Main_ZeroOrUnreadableDataOffset_ChangesNothing(string dataOffset)
         {
             GameExe exe = GameExe.CreateWithTables();
 
-            Program.Main(new[] { "0", exe.FileName });
+            Program.Main(new[] { dataOffset, exe.FileName });
 
             Assert.Equal(exe.Data, File.ReadAllBytes(exe.FileName));
         }
