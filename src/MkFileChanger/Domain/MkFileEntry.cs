@@ -93,7 +93,7 @@ namespace MkFileChanger.Domain
             List<MkFileEntry> retVal = new List<MkFileEntry>();
             int curDataOffset = (int)dataOffset;
             // A record is read only while a full 24 bytes fit before the end of the file.
-            for (; curDataOffset + 0x18 < fileData.Length; curDataOffset += 0x18)
+            for (; curDataOffset + 0x18 <= fileData.Length; curDataOffset += 0x18)
             {
                 int curDataEnd = curDataOffset + 0x18;
                 if (filenameAdresses.Count(x => x.Key <= curDataEnd && x.Value >= curDataOffset) > 1)
