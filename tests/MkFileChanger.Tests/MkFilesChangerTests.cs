@@ -91,6 +91,11 @@ namespace MkFileChanger.Tests
 
                 Assert.Equal(new object[] { "G.IMG" }, window.Column(1));
                 Assert.Equal(new object[] { "Graphics" }, window.Column(2));
+
+                window.Get<ComboBox>("cmbFilesDataOffs").Text = "0";
+                window.Get<Button>("btnReadData").PerformClick();
+
+                Assert.Empty(window.Column(1));
             }
         }
 

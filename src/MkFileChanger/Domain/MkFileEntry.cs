@@ -103,7 +103,7 @@ namespace MkFileChanger.Domain
                 {
                     newFileEntry = new MkFileEntry(fileData, segmentOffset, curDataOffset);
                 }
-                catch (ArgumentOutOfRangeException)
+                catch (ArgumentException)
                 {
                     break;
                 }
