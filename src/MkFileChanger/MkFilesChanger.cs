@@ -216,19 +216,21 @@ namespace MkFileChanger
 
         private void BtnOpenFile_Click(object sender, EventArgs e)
         {
-            OpenFileDialog dialogImgLoad = new OpenFileDialog();
-            dialogImgLoad.Multiselect = false;
-            dialogImgLoad.Filter = "MS-DOS Executable Files (*.exe)|*.exe|" +
-                              "Unspecified file type (*.*)|*.*";
-            dialogImgLoad.Title = "Open MK.EXE";
-            // Opens the dialog in the folder of the previously used file, if there is one.
-            if (!String.IsNullOrEmpty(this.sourceFilename))
-                dialogImgLoad.InitialDirectory = Path.GetDirectoryName(this.sourceFilename);
-            dialogImgLoad.FileName = "mk1.exe";
-            DialogResult result = dialogImgLoad.ShowDialog(this);
-            if (result != DialogResult.OK)
-                return;
-            txtFile.Text = dialogImgLoad.FileName;
+            using (OpenFileDialog dialogImgLoad = new OpenFileDialog())
+            {
+                dialogImgLoad.Multiselect = false;
+                dialogImgLoad.Filter = "MS-DOS Executable Files (*.exe)|*.exe|" +
+                                  "Unspecified file type (*.*)|*.*";
+                dialogImgLoad.Title = "Open MK.EXE";
+                // Opens the dialog in the folder of the previously used file, if there is one.
+                if (!String.IsNullOrEmpty(this.sourceFilename))
+                    dialogImgLoad.InitialDirectory = Path.GetDirectoryName(this.sourceFilename);
+                dialogImgLoad.FileName = "mk1.exe";
+                DialogResult result = dialogImgLoad.ShowDialog(this);
+                if (result != DialogResult.OK)
+                    return;
+                txtFile.Text = dialogImgLoad.FileName;
+            }
             this.btnReadData_Click(sender, e);
         }
 
