@@ -31,7 +31,7 @@ namespace MkFileChanger
             else
             {
                 // Default segment offset, used when only a data offset is given.
-                uint segmentOffset = 0x8CA54;
+                uint segmentOffset = ProgramConstants.OFFSET_SEGMENT;
                 uint dataOffset = 0;
                 if (args.Length == 2)
                 {
@@ -64,9 +64,9 @@ namespace MkFileChanger
             bool match_g = false;
             bool match_num = false;
             if (match_a = "-a".Equals(val, StringComparison.InvariantCultureIgnoreCase))
-                offset = 0xAB888;
+                offset = ProgramConstants.OFFSET_AUDIO;
             else if (match_g = "-g".Equals(val, StringComparison.InvariantCultureIgnoreCase))
-                offset = 0xB0C5C;
+                offset = ProgramConstants.OFFSET_GRAPH;
             else
                 match_num = ParseOffset(val, out offset);
             return match_a || match_g || match_num;
