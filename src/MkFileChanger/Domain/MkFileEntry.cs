@@ -147,10 +147,9 @@ namespace MkFileChanger.Domain
         /// </summary>
         public static void WriteToFile(string fileName, uint dataOffset, List<MkFileEntry> filesList)
         {
-            int curDataOffset = (int) dataOffset;
             using (FileStream writeStream = new FileStream(fileName, FileMode.Open, FileAccess.Write))
             {
-                writeStream.Position = curDataOffset;
+                writeStream.Position = dataOffset;
                 foreach (MkFileEntry fileEntry in filesList)
                 {
                     // Each field goes out as a 4-byte big-endian word, in the same order the
