@@ -116,10 +116,10 @@ namespace DosExe
             Read(io);
         }
 
-        private void Read(FileReadStream m_io)
+        private void Read(FileReadStream io)
         {
-            Offset = m_io.ReadU2le();
-            SegmentParagraphs = m_io.ReadU2le();
+            Offset = io.ReadU2le();
+            SegmentParagraphs = io.ReadU2le();
         }
 
         /// <summary>
